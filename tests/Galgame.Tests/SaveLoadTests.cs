@@ -1,0 +1,71 @@
+using System.IO;
+using UnityEngine.UI;
+using Xunit;
+using Galgame.SaveSystem;
+using Galgame.Story;
+
+namespace Galgame.Tests
+{
+    public class SaveLoadTests : GameScene
+    {
+        private bool Interactable(string name) => Find(name).GetComponent<Button>().interactable;
+
+        [Fact]
+        public void ASavedLineLoadsBackWithItsStatsAndGoesOnFromThere()
+        {
+            Run("click MainMenuUI.startButton");
+            SkipOn();
+            Run("click ChoiceUI.choiceButtons[0]");
+            SkipOn();
+            Assert.Equal("ch1_notebook", State.CurrentNodeId);
+            Run("click ChoiceUI.choiceButtons[1]", "mouse 0", "mouse 0");
+            Assert.Equal(("ch1_rooftop_realistic", 1), (State.CurrentNodeId, State.CurrentLineIndex));
+            Run("click DialogueUI.saveButton");
+            Assert.False(Interactable("SaveLoadUI.autoSaveSlot.SlotButton"));
+            Run("click SaveLoadUI.slot2.SlotButton");
+
+            string saveTime = SaveManager.Instance.GetSaveData(2).SaveTime;
+            Assert.Equal($"{saveTime} | 第一章：《夏天的秘密》", Text("SaveLoadUI.slot2.TimestampText"));
+            Assert.Equal("但是只要一想到能走出這個四面被田地和煙囪包圍的小縣城，我就覺得自己還能堅持一下。", Text("SaveLoadUI.slot2.PreviewText"));
+            Assert.Equal("是啊……我也知道很難。我媽的身體一直不好，畫畫的顏料和畫紙都很貴。", Text("SaveLoadUI.autoSaveSlot.PreviewText"));
+            Run("click SaveLoadUI.loadTabButton");
+            Assert.False(Interactable("SaveLoadUI.slot1.SlotButton"));
+            Assert.True(Interactable("SaveLoadUI.autoSaveSlot.SlotButton"));
+            Run("key Escape");
+
+            Run("mouse 0", "mouse 0");
+            SkipOn();
+            Run("click ChoiceUI.choiceButtons[1]", "mouse 0");
+            Assert.Equal("ch1_promise_calm", State.CurrentNodeId);
+
+            Run("click DialogueUI.loadButton", "click SaveLoadUI.slot2.SlotButton");
+
+            Assert.False(Shown("SaveLoadUI.modalRoot"));
+            Assert.Equal(("ch1_rooftop_realistic", 1), (State.CurrentNodeId, State.CurrentLineIndex));
+            Assert.Equal((17, 19, 21, 0), (State.Affection, State.Trust, State.AcademicPressure, State.SupportProgress));
+            Assert.Equal("第一章：《夏天的秘密》", State.CurrentChapter);
+            Run("click DialogueUI.logButton");
+            Assert.DoesNotContain("我們都要考出去", Text("BacklogUI.logContentText"));
+            Run("key Escape", "mouse 0", "mouse 0");
+            Assert.Equal(("ch1_rooftop_promise", 0), (State.CurrentNodeId, State.CurrentLineIndex));
+        }
+
+        [Fact]
+        public void EmptyUnreadableOrStorylessSlotsDoNotLoadOrSave()
+        {
+            Assert.False(SaveManager.Instance.SaveGame(1));
+            Assert.False(SaveManager.Instance.HasSave(1));
+
+            Directory.CreateDirectory(SaveFolder);
+            File.WriteAllText(Path.Combine(SaveFolder, "save_slot1.json"), "not json");
+            File.WriteAllText(Path.Combine(SaveFolder, "save_slot2.json"), "{\"State\":{\"CurrentNodeId\":\"gone\"}}");
+            Run("click MainMenuUI.loadButton", "click SaveLoadUI.slot1.SlotButton", "click SaveLoadUI.slot2.SlotButton");
+
+            Assert.True(Shown("SaveLoadUI.modalRoot"));
+            Assert.False(Interactable("SaveLoadUI.slot3.SlotButton"));
+            Assert.Null(StoryManager.Instance.CurrentLine);
+            Run("key Escape", "click MainMenuUI.startButton");
+            Assert.Equal("ch1_start", State.CurrentNodeId);
+        }
+    }
+}
