@@ -59,7 +59,6 @@ namespace Galgame.Dialogue
             else
             {
                 Destroy(gameObject);
-                return;
             }
         }
 

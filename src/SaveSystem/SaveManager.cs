@@ -24,7 +24,6 @@ namespace Galgame.SaveSystem
             else
             {
                 Destroy(gameObject);
-                return;
             }
         }
 
