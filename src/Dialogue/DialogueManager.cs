@@ -119,6 +119,30 @@ namespace Galgame.Dialogue
             history.Clear();
         }
 
+        /// <summary>
+        /// A load first sets the scene that playing these lines would have left: the last
+        /// background with its weather, the last BGM and each slot's last portrait, a slot that no
+        /// line sets being hidden. They are applied as one line, so no one-shot effect (SFX,
+        /// flash, shake) replays, and a portrait hidden and shown again is not left fading out.
+        /// </summary>
+        public void RestoreScene(IEnumerable<DialogueLine> lines)
+        {
+            DialogueLine scene = new DialogueLine { LeftCharacter = "none", CenterCharacter = "none", RightCharacter = "none" };
+            foreach (DialogueLine line in lines)
+            {
+                if (!string.IsNullOrEmpty(line.BackgroundId))
+                {
+                    scene.BackgroundId = line.BackgroundId;
+                    scene.Weather = line.Weather;
+                }
+                if (!string.IsNullOrEmpty(line.BgmId)) scene.BgmId = line.BgmId;
+                if (!string.IsNullOrEmpty(line.LeftCharacter)) scene.LeftCharacter = line.LeftCharacter;
+                if (!string.IsNullOrEmpty(line.CenterCharacter)) scene.CenterCharacter = line.CenterCharacter;
+                if (!string.IsNullOrEmpty(line.RightCharacter)) scene.RightCharacter = line.RightCharacter;
+            }
+            ApplyLineEffects(scene);
+        }
+
         private void ApplyLineEffects(DialogueLine line)
         {
             // 有背景 ID 代表換景；天氣隨場景設定，沒有雨的新場景會停掉雨

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Galgame.Core;
 using Galgame.Dialogue;
@@ -77,7 +78,11 @@ namespace Galgame.Story
 
             State = saved;
             currentNode = node;
+            choiceUI.Hide();
             DialogueManager.Instance.ClearHistory();
+            // 讀檔時還原場景：先走過的節點的台詞，再是本節點到存檔那一句
+            DialogueManager.Instance.RestoreScene(saved.VisitedNodeIds.Where(id => id != node.NodeId).Select(FindNode).Where(n => n != null)
+                .SelectMany(n => n.Lines).Concat(node.Lines.Take(saved.CurrentLineIndex + 1)));
             PlayCurrentLine();
             return true;
         }

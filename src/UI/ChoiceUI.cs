@@ -69,6 +69,14 @@ namespace Galgame.UI
             }
         }
 
+        /// <summary>
+        /// A load hides choices left from before it, so none of them can still be picked.
+        /// </summary>
+        public void Hide()
+        {
+            choiceContainer.SetActive(false);
+        }
+
         private void SelectChoice(StoryChoice choice)
         {
             // The panel is hidden and the block released before the callback, so the callback may

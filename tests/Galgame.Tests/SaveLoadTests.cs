@@ -1,4 +1,5 @@
 using System.IO;
+using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Galgame.SaveSystem;
@@ -48,6 +49,45 @@ namespace Galgame.Tests
             Assert.DoesNotContain("我們都要考出去", Text("BacklogUI.logContentText"));
             Run("key Escape", "mouse 0", "mouse 0");
             Assert.Equal(("ch1_rooftop_promise", 0), (State.CurrentNodeId, State.CurrentLineIndex));
+        }
+
+        [Fact]
+        public void ALoadFromTheTitleSetsTheSceneThatTheStoryHadAtItsLine()
+        {
+            Run("click MainMenuUI.startButton");
+            SkipOn();
+            Choose(0);
+            Run("click ChoiceUI.choiceButtons[0]");
+            Next(2);
+            Assert.Equal(("ch1_rooftop_promise", 2), (State.CurrentNodeId, State.CurrentLineIndex));
+            Run("click DialogueUI.saveButton", "click SaveLoadUI.slot1.SlotButton");
+
+            Player = new Example.ScenePlayer(Output);
+            Run("click MainMenuUI.loadButton", "click SaveLoadUI.slot1.SlotButton", "wait 1");
+
+            Assert.Equal("RooftopDusk", Find("DialogueManager.backgroundImage").GetComponent<Image>().sprite.name);
+            AudioSource bgm = Find("AudioManager.bgmSourceB").GetComponent<AudioSource>();
+            Assert.Equal(("ProceduralWarmPiano", true), (bgm.clip.name, bgm.isPlaying));
+            Assert.True(Shown("CharacterPresenter.leftSlot.Container") && Shown("CharacterPresenter.rightSlot.Container"));
+            Assert.Equal("ChenYizhou", Find("CharacterPresenter.leftSlot.ImageComponent").GetComponent<Image>().sprite.name);
+            Assert.Equal("LinZhixia", Find("CharacterPresenter.rightSlot.ImageComponent").GetComponent<Image>().sprite.name);
+        }
+
+        [Fact]
+        public void ALoadHidesTheChoicesOnScreen()
+        {
+            Run("click MainMenuUI.startButton");
+            SkipOn();
+            Run("click DialogueUI.saveButton", "click SaveLoadUI.slot1.SlotButton", "key Escape");
+            Choose(0);
+            Assert.True(Shown("ChoiceUI.choiceContainer"));
+
+            Run("click DialogueUI.loadButton", "click SaveLoadUI.slot1.SlotButton");
+
+            Assert.False(Shown("ChoiceUI.choiceContainer"));
+            Assert.Equal("ch1_start", State.CurrentNodeId);
+            Next();
+            Assert.Equal("「先歇一會兒吧，大家都在鬧，班主任應該還在開會。」", Text("ChoiceUI.choiceTexts[1]"));
         }
 
         [Fact]
