@@ -226,6 +226,9 @@ namespace Galgame.Core
         private void FadeOutSlot(CharacterSlot slot)
         {
             if (slot.ActiveRoutine != null) StopCoroutine(slot.ActiveRoutine);
+            // Clearing the id makes the same character count as new when shown again, so the
+            // fade-in replays.
+            slot.CurrentCharacterId = "";
             slot.ActiveRoutine = StartCoroutine(FadeOutRoutine(slot));
         }
 
@@ -274,9 +277,6 @@ namespace Galgame.Core
             }
 
             slot.CanvasGroup.alpha = 0f;
-            // Clearing the id makes the same character count as new when shown again, so the
-            // fade-in replays.
-            slot.CurrentCharacterId = "";
             slot.Container.gameObject.SetActive(false);
         }
 

@@ -123,7 +123,7 @@ namespace Galgame.Dialogue
         /// A load first sets the scene that playing these lines would have left: the last
         /// background with its weather, the last BGM and each slot's last portrait, a slot that no
         /// line sets being hidden. They are applied as one line, so no one-shot effect (SFX,
-        /// flash, shake) replays, and a portrait hidden and shown again is not left fading out.
+        /// flash, shake) replays.
         /// </summary>
         public void RestoreScene(IEnumerable<DialogueLine> lines)
         {

@@ -55,7 +55,8 @@ namespace Galgame.Tests
 
             SkipOn();
             Choose(0, 0, 0);
-            Assert.False(Shown("CharacterPresenter.leftSlot.Container"));
+            Assert.True(Shown("CharacterPresenter.leftSlot.Container"));
+            Assert.Equal("ChenYizhou", Get<Image>("CharacterPresenter.leftSlot.ImageComponent").sprite.name);
             Assert.False(Shown("CharacterPresenter.rightSlot.Container"));
         }
 
