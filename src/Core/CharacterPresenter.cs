@@ -50,6 +50,11 @@ namespace Galgame.Core
         /// </summary>
         private Dictionary<string, Sprite> spriteMap = new Dictionary<string, Sprite>(StringComparer.OrdinalIgnoreCase);
 
+        /// <summary>
+        /// The latest line's speaker, kept so Update can ease the highlight every frame.
+        /// </summary>
+        private string currentSpeaker;
+
         private void Awake()
         {
             RegisterSprites();
@@ -163,9 +168,20 @@ namespace Galgame.Core
             }
 
             // 根據說話者更新明暗高亮對比
-            string currentSpeaker = line.SpeakerName;
+            currentSpeaker = line.SpeakerName;
             // Highlighting runs after the slot updates, so a portrait that was just activated is
             // included.
+            ApplyHighlight(leftSlot, currentSpeaker);
+            ApplyHighlight(centerSlot, currentSpeaker);
+            ApplyHighlight(rightSlot, currentSpeaker);
+        }
+
+        /// <summary>
+        /// ApplyHighlight moves only a frame's share of the way, so it runs every frame to bring
+        /// the colours to the current speaker's highlight.
+        /// </summary>
+        private void Update()
+        {
             ApplyHighlight(leftSlot, currentSpeaker);
             ApplyHighlight(centerSlot, currentSpeaker);
             ApplyHighlight(rightSlot, currentSpeaker);
@@ -304,7 +320,7 @@ namespace Galgame.Core
 
             Color targetColor = isSpeaker ? activeColor : dimmedColor;
             // This moves only a fraction of the way per call, scaled by frame time, so the colour
-            // converges over several lines rather than snapping.
+            // eases toward its target over the frames that follow rather than snapping.
             slot.ImageComponent.color = Color.Lerp(slot.ImageComponent.color, targetColor, Time.deltaTime * 10f);
         }
 

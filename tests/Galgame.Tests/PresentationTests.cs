@@ -49,9 +49,11 @@ namespace Galgame.Tests
             Assert.False(Shown("CharacterPresenter.rightSlot.Container"));
 
             Next(5);
+            Run("wait 0.5");
             Image right = Get<Image>("CharacterPresenter.rightSlot.ImageComponent");
             Assert.Equal("LinZhixia", right.sprite.name);
-            Assert.True(right.color.r > Get<Image>("CharacterPresenter.leftSlot.ImageComponent").color.r);
+            Assert.InRange(right.color.r, 0.99f, 1f);
+            Assert.InRange(Get<Image>("CharacterPresenter.leftSlot.ImageComponent").color.r, 0.6f, 0.61f);
 
             SkipOn();
             Choose(0, 0, 0);
