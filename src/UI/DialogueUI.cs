@@ -134,7 +134,7 @@ namespace Galgame.UI
             {
                 case DialogueType.Monologue:
                     dialogueText.color = monologueTextColor;
-                    dialogueText.fontStyle = TMPro.FontStyles.Italic;
+                    dialogueText.fontStyle = FontStyles.Italic;
                     break;
                 case DialogueType.Narration:
                     dialogueText.color = narrationTextColor;
